@@ -198,12 +198,14 @@ namespace adsystem
 		}
 		
 		/// <summary>
-		/// Registers the shared native callback once, before the first instance is constructed.
+		/// Registers the shared native callback once, before the first instance is constructed; the
+		/// static field keeps it alive for as long as the native side may call it.
 		/// </summary>
 		static Points()
 		{
-			Points_Callbacks(new AdSystemOnPointsReceived(AdSystemOnPointsReceived));
+			Points_Callbacks(onPointsReceived);
 		}
+		private static readonly AdSystemOnPointsReceived onPointsReceived = AdSystemOnPointsReceived;
 
 		/// <summary>
 		/// Mono ahead-of-time compilation needs this attribute on a static method that native code

@@ -141,12 +141,17 @@ namespace adsystem
         private static extern void Communicator_Callbacks(AdSystemOnCommunicatorResponseReceived c1, AdSystemOnCommunicatorResponseReceiveFailed c2, AdSystemOnCommunicatorDeviceIdLoaded c3);
         /// <summary>
         /// Runs once, before the first instance is created, so the native side has its callback
-        /// entry points before any Communicator exists.
+        /// entry points before any Communicator exists. The delegates stay in static fields, since
+        /// the native side keeps only their function pointers and a collected delegate's pointer
+        /// is dead.
         /// </summary>
         static Communicator()
         {
-            Communicator_Callbacks(new AdSystemOnCommunicatorResponseReceived(AdSystemOnCommunicatorResponseReceived), new AdSystemOnCommunicatorResponseReceiveFailed(AdSystemOnCommunicatorResponseReceiveFailed), new AdSystemOnCommunicatorDeviceIdLoaded(AdSystemOnCommunicatorDeviceIdLoaded));
+            Communicator_Callbacks(onResponseReceived, onResponseReceiveFailed, onDeviceIdLoaded);
         }
+        private static readonly AdSystemOnCommunicatorResponseReceived onResponseReceived = AdSystemOnCommunicatorResponseReceived;
+        private static readonly AdSystemOnCommunicatorResponseReceiveFailed onResponseReceiveFailed = AdSystemOnCommunicatorResponseReceiveFailed;
+        private static readonly AdSystemOnCommunicatorDeviceIdLoaded onDeviceIdLoaded = AdSystemOnCommunicatorDeviceIdLoaded;
         [AOT.MonoPInvokeCallback(typeof(AdSystemOnCommunicatorResponseReceived))]
         private static void AdSystemOnCommunicatorResponseReceived(IntPtr listener)
         {

@@ -13,21 +13,15 @@ namespace adsystem
   {
     public Dictionary()
     {
-      nativeRef = Dictionary_Dictionary();
+      nativeRef = DictionaryNative.Dictionary_Dictionary();
     }
-
-    [DllImport(AdSystem.DLL_FILE_NAME)]
-    private static extern IntPtr Dictionary_Dictionary();
 
     public void Release()
     {
       AdSystem.Assert(CheckNativePointer(), "Dictionary object instance is not initialised!");
-      Dictionary_Release(nativeRef);
+      DictionaryNative.Dictionary_Release(nativeRef);
       nativeRef = IntPtr.Zero;
     }
-
-    [DllImport(AdSystem.DLL_FILE_NAME)]
-    private static extern void Dictionary_Release(IntPtr instance);
 
     public void Add(string key, T value)
     {
@@ -35,8 +29,8 @@ namespace adsystem
 
       // The table is rebuilt on every call. Each lambda captures this call's key and value.
       Dictionary<Type, Action> availableTypes = new Dictionary<Type, Action>() {
-        {typeof(string), () => Dictionary_Add_String (nativeRef, key, value as string)},
-        {typeof(int), () => Dictionary_Add_Integer (nativeRef, key, (int) (value as int?))}
+        {typeof(string), () => DictionaryNative.Dictionary_Add_String (nativeRef, key, value as string)},
+        {typeof(int), () => DictionaryNative.Dictionary_Add_Integer (nativeRef, key, (int) (value as int?))}
       };
 
       Action method;
@@ -46,12 +40,6 @@ namespace adsystem
       else
         AdSystem.Assert(CheckNativePointer(), string.Format("Dictionary doesent support {0} type!", typeof(T).ToString()));
     }
-
-    [DllImport(AdSystem.DLL_FILE_NAME)]
-    private static extern void Dictionary_Add_String(IntPtr instance, string key, string value);
-
-    [DllImport(AdSystem.DLL_FILE_NAME)]
-    private static extern void Dictionary_Add_Integer(IntPtr instance, string key, int value);
 
 
     public IntPtr GetRef()
@@ -66,5 +54,23 @@ namespace adsystem
     }
 
     private IntPtr nativeRef = IntPtr.Zero;
+  }
+
+  /// <summary>
+  /// The native calls of Dictionary&lt;T&gt;, which a generic class may not declare.
+  /// </summary>
+  internal static class DictionaryNative
+  {
+    [DllImport(AdSystem.DLL_FILE_NAME)]
+    internal static extern IntPtr Dictionary_Dictionary();
+
+    [DllImport(AdSystem.DLL_FILE_NAME)]
+    internal static extern void Dictionary_Release(IntPtr instance);
+
+    [DllImport(AdSystem.DLL_FILE_NAME)]
+    internal static extern void Dictionary_Add_String(IntPtr instance, string key, string value);
+
+    [DllImport(AdSystem.DLL_FILE_NAME)]
+    internal static extern void Dictionary_Add_Integer(IntPtr instance, string key, int value);
   }
 }

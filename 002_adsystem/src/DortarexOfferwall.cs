@@ -149,12 +149,15 @@ namespace adsystem
     [DllImport (AdSystem.DLL_FILE_NAME)]
     private static extern void DortarexOfferwall_Callbacks(AdSystemOnDortarexOfferwallLoaded c1, AdSystemOnDortarexOfferwallLoadFailed c2);
     /// <summary>
-    /// Runs once, before the first instance, and registers the load callbacks with the native side.
+    /// Runs once, before the first instance, and registers the load callbacks with the native side;
+    /// static fields keep them alive for as long as the native side may call them.
     /// </summary>
     static DortarexOfferwall()
 		{
-      DortarexOfferwall_Callbacks(new AdSystemOnDortarexOfferwallLoaded(AdSystemOnDortarexOfferwallLoaded), new AdSystemOnDortarexOfferwallLoadFailed(AdSystemOnDortarexOfferwallLoadFailed));
+      DortarexOfferwall_Callbacks(onLoaded, onLoadFailed);
     }
+    private static readonly AdSystemOnDortarexOfferwallLoaded onLoaded = AdSystemOnDortarexOfferwallLoaded;
+    private static readonly AdSystemOnDortarexOfferwallLoadFailed onLoadFailed = AdSystemOnDortarexOfferwallLoadFailed;
     [AOT.MonoPInvokeCallback (typeof(AdSystemOnDortarexOfferwallLoaded))]
     private static void AdSystemOnDortarexOfferwallLoaded (IntPtr listener, int count)
     {

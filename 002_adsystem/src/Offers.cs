@@ -48,12 +48,16 @@ namespace adsystem
     [DllImport (AdSystem.DLL_FILE_NAME)]
     private static extern void Offers_Callbacks(AdSystemOnOffersUpdate c1, AdSystemOnOffersUpdateNext c2, AdSystemOnOffersExpired c3);
     /// <summary>
-    /// Runs once, before the first instance, and registers the three offer callbacks.
+    /// Runs once, before the first instance, and registers the three offer callbacks, kept alive
+    /// in static fields for as long as the native side may call them.
     /// </summary>
     static Offers()
 		{
-      Offers_Callbacks(new AdSystemOnOffersUpdate(AdSystemOnOffersUpdate), new AdSystemOnOffersUpdateNext(AdSystemOnOffersUpdateNext), new AdSystemOnOffersExpired(AdSystemOnOffersExpired));
+      Offers_Callbacks(onUpdate, onUpdateNext, onExpired);
     }
+    private static readonly AdSystemOnOffersUpdate onUpdate = AdSystemOnOffersUpdate;
+    private static readonly AdSystemOnOffersUpdateNext onUpdateNext = AdSystemOnOffersUpdateNext;
+    private static readonly AdSystemOnOffersExpired onExpired = AdSystemOnOffersExpired;
     /// <summary>
     /// id, type, timeLeft and data are passed to the listener unchanged. data may be null.
     /// </summary>
