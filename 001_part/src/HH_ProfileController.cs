@@ -113,7 +113,7 @@ public class HH_ProfileController : MonoBehaviour
 
 	/// <summary>
 	/// Loads every slot from the save containers, so HH_SaveController must have run its Awake
-	/// first or HH_SaveWrapper has no data to read.
+	/// first or HH_SaveController has no data to read.
 	/// </summary>
 	private void Awake()
 	{
@@ -134,7 +134,7 @@ public class HH_ProfileController : MonoBehaviour
 		{
 			profiles[i] = ScriptableObject.CreateInstance<HH_Profile>();
 
-			var exists = HH_SaveWrapper.Instance.GetInt(
+			var exists = HH_SaveController.Instance.GetInt(
 				             "Profile" + i + "exists",
 				             0,
 				             HH_SaveController.ContainerType.Auto
@@ -144,7 +144,7 @@ public class HH_ProfileController : MonoBehaviour
 
 			if (exists)
 			{
-				profiles[i].name = HH_SaveWrapper.Instance.GetString(
+				profiles[i].name = HH_SaveController.Instance.GetString(
 					"Profile" + i + "name",
 					string.Empty,
 					HH_SaveController.ContainerType.Auto);
@@ -155,7 +155,7 @@ public class HH_ProfileController : MonoBehaviour
 			// Runs even for slots that do not exist, so an empty slot still gets its data from its
 			// own file.
 			profiles[i].FromString(
-				HH_SaveWrapper.Instance.GetString("Data", string.Empty, HH_SaveController.ContainerType.Profiles, i),
+				HH_SaveController.Instance.GetString("Data", string.Empty, HH_SaveController.ContainerType.Profiles, i),
 				HH_SaveController.Instance.GetProfilePath(i)
 			);
 		}
@@ -166,7 +166,7 @@ public class HH_ProfileController : MonoBehaviour
 
 		IsFirstLaunch = false;
 
-		var currentProfileIndex = HH_SaveWrapper.Instance.GetInt(
+		var currentProfileIndex = HH_SaveController.Instance.GetInt(
 			"ProfileCurrent", -1, HH_SaveController.ContainerType.CurrentProfile
 		);
 
@@ -192,13 +192,13 @@ public class HH_ProfileController : MonoBehaviour
 	{
 		var profile = profiles[index];
 
-		HH_SaveWrapper.Instance.SetInt(
+		HH_SaveController.Instance.SetInt(
 			"Profile" + index + "exists",
 			(profile.exists ? 1 : 0),
 			HH_SaveController.ContainerType.Auto
 		);
 
-		HH_SaveWrapper.Instance.SetString(
+		HH_SaveController.Instance.SetString(
 			"Profile" + index + "name",
 			profile.name,
 			HH_SaveController.ContainerType.Auto
@@ -211,7 +211,7 @@ public class HH_ProfileController : MonoBehaviour
 	/// </summary>
 	public void SetCurrentDifficulty(bool easy)
 	{
-		int currentProfileIndex = HH_SaveWrapper.Instance.GetInt("ProfileCurrent", 0,
+		int currentProfileIndex = HH_SaveController.Instance.GetInt("ProfileCurrent", 0,
 			HH_SaveController.ContainerType.CurrentProfile);
 		profiles[currentProfileIndex].easyMode = easy;
 	}
@@ -349,7 +349,7 @@ public class HH_ProfileController : MonoBehaviour
 
 		profiles[index].exists = false;
 
-		HH_SaveWrapper.Instance.SetInt(
+		HH_SaveController.Instance.SetInt(
 			"Profile" + index + "exists",
 			0,
 			HH_SaveController.ContainerType.Auto
@@ -457,7 +457,7 @@ public class HH_ProfileController : MonoBehaviour
 		CurrentProfile = profiles[index];
 
 		// The selection is written to currentprofile.hh at once, separately from the full Save.
-		HH_SaveWrapper.Instance.SetInt("ProfileCurrent", index, HH_SaveController.ContainerType.CurrentProfile);
+		HH_SaveController.Instance.SetInt("ProfileCurrent", index, HH_SaveController.ContainerType.CurrentProfile);
 		HH_SaveController.Instance.SaveCurrentProfile();
 
 		if (ProfileChanged != null)
@@ -466,7 +466,7 @@ public class HH_ProfileController : MonoBehaviour
 
 	private void SaveCurrentProfile()
 	{
-		SaveProfile(HH_SaveWrapper.Instance.GetInt("ProfileCurrent", 0, HH_SaveController.ContainerType.CurrentProfile));
+		SaveProfile(HH_SaveController.Instance.GetInt("ProfileCurrent", 0, HH_SaveController.ContainerType.CurrentProfile));
 	}
 
 	/// <summary>
@@ -474,7 +474,7 @@ public class HH_ProfileController : MonoBehaviour
 	/// </summary>
 	public int GetUpgradeLevel(int id, int location = -1)
 	{
-		var profileIndex = HH_SaveWrapper.Instance.GetInt(
+		var profileIndex = HH_SaveController.Instance.GetInt(
 			"ProfileCurrent", 0, HH_SaveController.ContainerType.CurrentProfile);
 		if (location == -1)
 			location = HH_UILevelSelect.Instance.CurrentLocation;
@@ -484,7 +484,7 @@ public class HH_ProfileController : MonoBehaviour
 	public void SetUpgradeLevel(int id, int level, int profileIndex = -1, int location = -1)
 	{
 		if (profileIndex == -1)
-			profileIndex = HH_SaveWrapper.Instance.GetInt("ProfileCurrent", 0,
+			profileIndex = HH_SaveController.Instance.GetInt("ProfileCurrent", 0,
 												HH_SaveController.ContainerType.CurrentProfile);
 
 		if (location == -1)
@@ -495,7 +495,7 @@ public class HH_ProfileController : MonoBehaviour
 
 	public bool AllUpgradesOnLocation(int location = -1)
 	{
-		var profileIndex = HH_SaveWrapper.Instance.GetInt(
+		var profileIndex = HH_SaveController.Instance.GetInt(
 			"ProfileCurrent", 0, HH_SaveController.ContainerType.CurrentProfile);
 
 		if (location == -1)
@@ -530,7 +530,7 @@ public class HH_ProfileController : MonoBehaviour
 		saving = true;
 		for (int i = 0; i < profilesNumber; i++)
 		{
-			HH_SaveWrapper.Instance.SetString(
+			HH_SaveController.Instance.SetString(
 				"Data", profiles[i].ToString(), HH_SaveController.ContainerType.Profiles, i
 			);
 		}
