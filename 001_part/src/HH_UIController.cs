@@ -68,10 +68,12 @@ public class HH_UIController : MonoBehaviour
 			yield break;
 		}
 
-		while (HH_UIAnimatingWindow.windows.Count > 0) 
+		// At least a frame: a message left during the scene's Awake (a broken profile file) must not
+		// save before HH_ProfileController has read every profile.
+		do
 		{
 			yield return null;
-		}
+		} while (HH_UIAnimatingWindow.windows.Count > 0);
 
 		if (string.IsNullOrEmpty(WaitingMessageKey) && !IsWaitingOffer && !IsWaitingLanguageScreen)
 		{
