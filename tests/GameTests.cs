@@ -38,6 +38,8 @@ public class GameTests : IDisposable
 
 	public void Dispose()
 	{
+		// A save that the last command started runs on its own thread: let it land before the next scene.
+		Thread.Sleep(100);
 		scene.Unload();
 		HH_UIAnimatingWindow.windows.Clear();
 		Time.timeScale = 1f;
@@ -124,6 +126,7 @@ public class GameTests : IDisposable
 		Run("click UI/MainMenu/Profiles", "click UI/AccountsPopUp/Slot0");
 		Assert.Equal(0, Profiles.CurrentProfile.index);
 		Assert.Equal(MainMenu, UI.CurrentState);
+		Eventually(() => Saved("currentprofile.hh").IntDataEntries.GetValueOrDefault("ProfileCurrent") == 0);
 		Assert.Equal(0, Saved("currentprofile.hh").IntDataEntries["ProfileCurrent"]);
 	}
 
