@@ -269,8 +269,9 @@ void Communicator_Start(object *o)
 int Communicator_IsTestMode(object *o)
 {
 	char *line = o ? look_up("testmode") : NULL;
+	int testMode = line != NULL;
 	free(line);
-	return line != NULL;
+	return testMode;
 }
 
 long long Communicator_GetTimeStamp(object *o) { return o ? (long long)time(NULL) : 0; }
