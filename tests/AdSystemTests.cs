@@ -67,15 +67,22 @@ public class AdSystemTests : ICommunicator, IPoints, IOffers, IDortarexOfferwall
 	}
 
 	[Fact]
-	public void EachSendEventFormReachesTheSentFile()
+	public void WhatTheBindingTellsTheServiceReachesTheSentFile()
 	{
+		parameters.Set(Parameters.EKey.COMMUNICATOR_LANGUAGE, "de");
 		Start();
 		var events = new Events(communicator, parameters);
 		events.SendEvent("level_start");
 		events.SendEvent("buy", new Dictionary<string, string> { { "item", "sword" }, { "price", "30" } });
 		events.SendEvent(12, 3);
+		events.SetStoreLocale("de_DE");
+		communicator.SetLanguage("fr");
+		communicator.ReportError("no store", true);
+		AdSystem.OnApplicationPause(true);
+		AdSystem.OnApplicationQuit();
 		events.Release();
-		Assert.Equal(new[] { "event level_start", "event buy item=sword price=30", "event 12 3" }, File.ReadAllLines(sent));
+		Assert.Equal(new[] { "language de", "event level_start", "event buy item=sword price=30", "event 12 3", "locale de_DE", "language fr",
+			"error 1 no store", "pause 1", "quit" }, File.ReadAllLines(sent));
 	}
 
 	[Fact]
@@ -91,6 +98,12 @@ public class AdSystemTests : ICommunicator, IPoints, IOffers, IDortarexOfferwall
 		Assert.Equal(new[] { "points gems 50 1 taken" }, File.ReadAllLines(sent));
 		elsewhere.Release();
 		offers.Release();
+		points.Release();
+
+		acceptPoints = false;
+		Start(beforeStart: () => points = new Points(communicator, this));
+		Run();
+		Assert.Equal(new[] { "points gems 50 1 taken", "points gems 50 1 refused" }, File.ReadAllLines(sent));
 		points.Release();
 	}
 

@@ -6,8 +6,9 @@
  *     device ID | testmode | offer ID TYPE TIMELEFT DATA | offernext TYPE TIMEUNTILSTART |
  *     offersexpired | points NAME COUNT TYPE | ad TEXTURETYPE TEXTUREPATH LINK TITLE DESCRIPTION
  *   Fields are split at single spaces (two spaces leave an empty field); the last takes the rest.
- * - What is sent (events, locale, errors, pause, quit, points taken) is appended, a line each, to
- *   the file named by ADSYSTEM_SENT.
+ * - What is sent (events, locale, language, errors, pause, quit, points taken) is appended, a line
+ *   each, to the file named by ADSYSTEM_SENT; the language when a communicator with that parameter
+ *   starts, and on each SetLanguage.
  * - Callbacks are queued and run by AdSystem_ExecuteCallbacks on the calling thread.
  */
 #include <stdarg.h>
@@ -17,6 +18,7 @@
 #include <time.h>
 
 #define COMMUNICATOR_APP_ID (258 << 8)
+#define COMMUNICATOR_LANGUAGE (COMMUNICATOR_APP_ID + 2)
 
 typedef struct entry { int key; int value; char *name; char *text; struct entry *next; } entry;
 
@@ -25,7 +27,6 @@ typedef struct object {
 	struct object *communicator;
 	entry *values;                  /* Parameters' keys, Dictionary's pairs */
 	int kind, started;
-	char *language;
 	int adCount;
 	char **ads;
 	struct object *next;
@@ -61,12 +62,15 @@ static object *create(int kind, void *listener, object *communicator)
 	return o;
 }
 
-/* Frees the object and drops its queued callbacks, whose listener handle goes with it. */
+/* Frees the object and drops its queued callbacks, whose listener handle goes with it; the objects
+ * built on it are left with no communicator. */
 static void release(object *o)
 {
 	if (!o) return;
 	for (object **p = &objects; *p; p = &(*p)->next)
 		if (*p == o) { *p = o->next; break; }
+	for (object *p = objects; p; p = p->next)
+		if (p->communicator == o) p->communicator = NULL;
 	for (callback **p = &queue; *p;) {
 		callback *c = *p;
 		if (c->owner == o) { *p = c->next; free(c->name); free(c->text); free(c); }
@@ -75,7 +79,6 @@ static void release(object *o)
 	while (o->values) { entry *e = o->values; o->values = e->next; free(e->name); free(e->text); free(e); }
 	for (int i = 0; i < o->adCount; i++) free(o->ads[i]);
 	free(o->ads);
-	free(o->language);
 	free(o);
 }
 
@@ -216,7 +219,6 @@ int AdSystem_ExecuteCallbacks(void)
 
 void AdSystem_OnApplicationPause(int pauseStatus) { sent("pause %d", pauseStatus); }
 void AdSystem_OnApplicationQuit(void) { sent("quit"); }
-void AdSystem_SetBannersField(float x, float y, float wd, float ht, int g) { (void)x; (void)y; (void)wd; (void)ht; (void)g; }
 
 /* Parameters and Dictionary */
 void *Parameters_Parameters(void) { return create(PARAMETERS, NULL, NULL); }
@@ -254,13 +256,17 @@ void Communicator_Start(object *o)
 {
 	if (!o) return;
 	int hasAppId = 0;
-	for (entry *e = o->values; e; e = e->next)
+	const char *language = NULL;
+	for (entry *e = o->values; e; e = e->next) {
 		if (e->key == COMMUNICATOR_APP_ID) hasAppId = 1;
+		if (e->key == COMMUNICATOR_LANGUAGE) language = e->text;
+	}
 	if (!hasAppId || !cloud(NULL, NULL)) {
 		push(RESPONSE_FAILED, o, 0, 0, 0, NULL, NULL);
 		return;
 	}
 	o->started = 1;
+	if (language) sent("language %s", language);
 	push(RESPONSE_RECEIVED, o, 0, 0, 0, NULL, NULL);
 	push(DEVICE_ID_LOADED, o, 0, 0, 0, NULL, NULL);
 	cloud(queue_news, o);
@@ -278,12 +284,7 @@ long long Communicator_GetTimeStamp(object *o) { return o ? (long long)time(NULL
 long long Communicator_GetServerTime(object *o) { return o && o->started ? (long long)time(NULL) : -1; }
 char *Communicator_GetDeviceID(object *o) { return o ? look_up("device") : NULL; }
 
-void Communicator_SetLanguage(object *o, const char *language)
-{
-	if (!o) return;
-	free(o->language);
-	o->language = copy(language);
-}
+void Communicator_SetLanguage(object *o, const char *language) { if (o) sent("language %s", language); }
 
 void Communicator_ReportError(object *o, const char *error, int block)
 {

@@ -397,6 +397,8 @@ namespace UnityEngine
 
 		public static void RunFrame()
 		{
+			// A coroutine started during this frame has run to its first yield: it goes on next frame.
+			var resumed = coroutines.ToList();
 			keyDown = keyPressed;
 			keyPressed = KeyCode.None;
 			var running = behaviours.Where(b => b.awoken && b.enabled && b.gameObject.activeInHierarchy).ToList();
@@ -407,7 +409,7 @@ namespace UnityEngine
 			}
 			foreach (var behaviour in running.Where(b => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy))
 				Send(behaviour, "Update");
-			foreach (var coroutine in coroutines.ToList())
+			foreach (var coroutine in resumed)
 				Step(coroutine);
 			keyDown = KeyCode.None;
 			Time.realtimeSinceStartup += FrameStep;
