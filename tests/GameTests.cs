@@ -142,6 +142,9 @@ public class GameTests : IDisposable
 		Assert.False(Shown("UI/AccountsPopUp/Delete0"));
 		Eventually(() => Saved("profile0.hh").IntDataEntries.GetValueOrDefault("Profile0exists") == 0);
 		Assert.Equal(0, Saved("profile0.hh").IntDataEntries["Profile0exists"]);
+
+		CreateProfile(1, "Ann");
+		Assert.Equal((MainMenu, "Ann", 1), (UI.CurrentState, Profiles.CurrentProfile.name, Profiles.CurrentProfile.index));
 	}
 
 	[Fact]
@@ -153,6 +156,9 @@ public class GameTests : IDisposable
 		container.FloatDataEntries["volume"] = 0.25f;
 		container.StringDataEntries["name"] = "Ann Lee";
 		container.SaveAndEncrypt(path);
+		// "6count■-3²volume■0.25²name■Ann Lee": the parity digit, then each character XOR 129, in UTF-8.
+		Assert.Equal(Convert.FromHexString("c2b7c3a2c3aec3b4c3afc3b5e294a1c2acc2b233c3b7c3aec3adc3b4c3acc3a4e294a1c2b1c2afc2b3c2b433"
+			+ "c3afc3a0c3acc3a4e294a1c380c3afc3afc2a1c38dc3a4c3a4"), File.ReadAllBytes(path));
 		var loaded = HH_SaveDataContainer.LoadAndDecrypt(path);
 		Assert.Equal((-3, 0.25f, "Ann Lee"), (loaded.IntDataEntries["count"], loaded.FloatDataEntries["volume"], loaded.StringDataEntries["name"]));
 
@@ -189,15 +195,25 @@ public class GameTests : IDisposable
 		Assert.Equal(new[] { AccountsPopUp, CreateProfilePopUp, DeleteProfilePopUp, InfoPopUp, LanguagesPopUp }, UI.StatesHistory);
 		UI.SimulateBackButton();
 		scene.Settle();
-		Assert.Equal(LanguagesPopUp, UI.CurrentState);
-		Assert.Equal(4, UI.StatesHistory.Count);
+		Assert.Equal((LanguagesPopUp, 4), (UI.CurrentState, UI.StatesHistory.Count));
+		UI.SimulateBackButton();
+		scene.Settle();
+		Assert.Equal((InfoPopUp, 3), (UI.CurrentState, UI.StatesHistory.Count));
 
 		UI.ClosePopUps();
-		Run("click UI/MainMenu/Profiles", "click UI/AccountsPopUp/Slot0", "key Escape");
+		var errors = new StringWriter();
+		var stderr = Console.Error;
+		Console.SetError(errors);
+		try { Run("click UI/MainMenu/Profiles", "key Escape"); }
+		finally { Console.SetError(stderr); }
+		Assert.Equal((AccountsPopUp, ""), (UI.CurrentState, errors.ToString()));
+		Run("click UI/AccountsPopUp/Slot0", "key Escape");
 		Assert.Equal(AccountsPopUp, UI.CurrentState);
 		Run("click UI/AccountsPopUp/Slot0", "type UI/CreateProfilePopUp/Name Ann", "key Return");
 		Assert.Equal(MainMenu, UI.CurrentState);
 		Assert.Equal("Ann", Profiles.CurrentProfile.name);
+		Run("click UI/MainMenu/Profiles", "key Escape");
+		Assert.Equal((MainMenu, "Ann"), (UI.CurrentState, Profiles.CurrentProfile.name));
 
 		UI.CurrentState = AccountsPopUp;
 		UI.CurrentState = InfoPopUp;
@@ -205,8 +221,9 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
-	public void ALeftMessageIsShownOnceTheWindowsAreStill()
+	public void ALeftMessageOrAWaitedOfferIsShownOnceTheWindowsAreStill()
 	{
+		CreateProfile(0, "Ann");
 		HH_UIController.LeaveMessage(HH_Constants.ProfileNameExistText);
 		UI.CurrentState = AccountsPopUp;
 		UI.ShowWaitedMessage();
@@ -214,6 +231,12 @@ public class GameTests : IDisposable
 		scene.Settle();
 		Assert.Equal(InfoPopUp, UI.CurrentState);
 		Assert.Equal("A profile with this name already exists.", Text("UI/InfoPopUp/Text"));
+
+		Run("key Escape", "call Level HH_GameController ShowOffers True", "call Profiles HH_ProfileController CurrentProfile.congratulationsAShowState 1",
+			"call UI HH_UIController ShowWaitedMessage");
+		Assert.Equal((OfferCongratulationsAPopUp, 2), (UI.CurrentState, Profiles.CurrentProfile.congratulationsAShowState));
+		Run("key Escape", "call UI HH_UIController ShowWaitedMessage");
+		Assert.Equal((AccountsPopUp, false), (UI.CurrentState, Shown("UI/OfferCongratulationsAPopUp")));
 	}
 
 	[Fact]
@@ -238,7 +261,7 @@ public class GameTests : IDisposable
 		HH_UILevelSelect.Instance.CurrentLocation = 4;
 		level.Obtained = 200;
 		UI.ShowResultsScreen(15, 10, 0, 200);
-		Assert.True(Shown("UI/LevelEnd/VeryHappy"));
+		Assert.Equal((true, false), (Shown("UI/LevelEnd/VeryHappy"), Shown("UI/LevelEnd/Happy")));
 		Assert.True(Profiles.CurrentProfile.finalCutsceneNewYorkShouldPlay);
 		Assert.False(Shown("UI/LevelEnd/Menu") || Shown("UI/LevelEnd/Restart"));
 	}
@@ -257,13 +280,18 @@ public class GameTests : IDisposable
 
 		UI.ShowResultsScreen(4, 10, 2, 120);
 		scene.Settle();
+		Profiles.CurrentProfile.Balance = 250;
 		Run("click UI/LevelEnd/Continue");
 		Assert.Equal((HUD, GameState.Game), (UI.CurrentState, HH_GameController.Instance.State));
+		Profiles.CurrentProfile.Balance = 370;
+		UI.ShowResultsScreen(5, 10, 2, 120);
+		Assert.Equal("250", Text("UI/LevelEnd/CurrBalance"));
 	}
 
 	[Fact]
 	public void TheLevelsScreensShowItsGoalsAndPause()
 	{
+		CreateProfile(0, "Ann");
 		UI.ShowLoadingScreen(true);
 		UI.UpdateLoadingScreenData(100, 150);
 		Assert.Equal(("100", "150"), (Text("UI/_Loading/Visual/LoadingLevel/Goal_text_2"), Text("UI/_Loading/Visual/LoadingLevel/Star Goal_text_2")));

@@ -59,6 +59,13 @@ public class GameScene
 		BackButton(info.gameObject, "OK");
 
 		BackButton(AddScreen(ui, HH_UIScreenState.LanguagesPopUp), "OK");
+		foreach (var offer in new[] { HH_UIScreenState.OfferCongratulationsAPopUp, HH_UIScreenState.OfferCongratulationsBPopUp,
+			HH_UIScreenState.OfferExtrasPopUp, HH_UIScreenState.OfferCEPopUp })
+		{
+			var offerPopUp = AddScreen(ui, offer);
+			offerPopUp.AddComponent<HH_UIPopUpBase>();
+			offerPopUp.AddComponent<HH_UINavigator>().Back = BackButton(offerPopUp, "Back");
+		}
 		AddScreen(ui, HH_UIScreenState.LevelSelectPopUp);
 
 		var hud = AddScreen(ui, HH_UIScreenState.HUD);
@@ -214,12 +221,13 @@ public class GameScene
 	}
 
 	/// <summary>
-	/// Calls a public method, or sets a field or property; a dotted path reaches into members.
+	/// Calls a public method, static ones too, or sets a field or property, or with no argument
+	/// prints its value; a dotted path reaches into members.
 	/// </summary>
 	static void Call(object target, string member, string[] args)
 	{
 		var names = member.Split('.');
-		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public;
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public;
 		foreach (var name in names.Take(names.Length - 1))
 		{
 			var field = target.GetType().GetField(name, flags);
@@ -248,6 +256,8 @@ public class GameScene
 			}
 			else if (setField != null && args.Length == 1) setField.SetValue(target, Parse(args[0], setField.FieldType));
 			else if (setProperty != null && args.Length == 1) setProperty.SetValue(target, Parse(args[0], setProperty.PropertyType));
+			else if (setField != null && args.Length == 0) Console.WriteLine(member + " = " + setField.GetValue(target));
+			else if (setProperty != null && args.Length == 0) Console.WriteLine(member + " = " + setProperty.GetValue(target));
 			else Console.WriteLine("No member " + member);
 		}
 		catch (Exception e) when (e is FormatException || e is ArgumentException || e is TargetInvocationException)
@@ -263,15 +273,18 @@ public class GameScene
 	}
 
 	/// <summary>
-	/// What is on screen: the current state, the active screens, and each active text mesh's text.
+	/// What is on screen: the current state, the active screens, each with its active children, and
+	/// each active text mesh's text.
 	/// </summary>
 	public string Screenshot()
 	{
 		var ui = HH_UIController.Instance;
 		var text = new StringBuilder();
 		text.AppendLine("state: " + ui.CurrentState);
-		var screens = ui.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name);
-		text.AppendLine("screens: " + string.Join(", ", screens));
+		var screens = ui.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
+		text.AppendLine("screens: " + string.Join(", ", screens.Select(t => t.name)));
+		foreach (var screen in screens)
+			text.AppendLine("  " + screen.name + " shows " + string.Join(", ", screen.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
 		foreach (var mesh in Root.GetComponentsInChildren<tk2dTextMesh>())
 			text.AppendLine("  " + PathOf(mesh.transform) + ": " + mesh.text);
 		return text.ToString();

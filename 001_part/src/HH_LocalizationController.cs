@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Texts by id in the current language, from the table Resources/Localization.txt: tab-separated,
-/// a header row of language codes, then one row an id.
+/// a header row of language codes as HH_ProfileController.GetDefaultLanguage gives them, then one
+/// row an id.
 /// </summary>
 public class HH_LocalizationController : MonoBehaviour
 {

@@ -113,7 +113,7 @@ public class HH_ProfileController : MonoBehaviour
 
 	/// <summary>
 	/// Loads every slot from the save containers, so HH_SaveController must have run its Awake
-	/// first or HH_SaveController has no data to read.
+	/// first, or it has no data to read.
 	/// </summary>
 	private void Awake()
 	{

@@ -1000,7 +1000,7 @@ public class HH_UIController : MonoBehaviour
 				break;
 
 			case HH_UIScreenState.AccountsPopUp:
-				if (HH_ProfileController.Instance && HH_ProfileController.Instance.CurrentProfile.exists)
+				if (HH_ProfileController.Instance && HH_ProfileController.Instance.HasAccount())
 				{
 					HH_ProfileController.Instance.SimulateProfileButton();
 				}

@@ -12,10 +12,12 @@ public class HH_UILevelSelect : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the HUD and starts the level through the lets-go animation.
+	/// Keeps the balance before the level, shows the HUD and starts the level through the lets-go
+	/// animation.
 	/// </summary>
 	public void StartNextLevel()
 	{
+		HH_PointsController.Instance.OldBalance = HH_ProfileController.Instance.CurrentProfile.Balance;
 		HH_UIController.Instance.CurrentState = HH_UIScreenState.HUD;
 		StartCoroutine(HH_UIController.Instance.InitLetsGoCoroutine());
 	}
