@@ -382,8 +382,8 @@ namespace UnityEngine
 
 	/// <summary>
 	/// The host's part: what the engine does around the scripts. Awake when a behaviour's object is
-	/// first active in the hierarchy; each frame Start once, Update, then the coroutines, and the
-	/// clock moves by a fixed step.
+	/// first active in the hierarchy; each frame Start once, Update, then the coroutines started
+	/// before the frame, and the clock moves by a fixed step.
 	/// </summary>
 	public static class Engine
 	{
