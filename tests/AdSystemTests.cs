@@ -24,7 +24,8 @@ public class AdSystemTests : ICommunicator, IPoints, IOffers, IDortarexOfferwall
 		setenv("ADSYSTEM_SENT", sent, 1);
 		AdSystem.CreateAdSystemInstance(100);
 		File.WriteAllLines(cloud, new[] { "device DEV-9", "testmode", "offer 7 2 3600 Double coins", "offernext 3 120", "offersexpired", "points gems 50 1",
-			"ad 1 a.png https://example.com/a Racer A racing game", "ad 0 b.png https://example.com/b Plain Default texture", "ad 2 c.png  Nolink No link" });
+			"ad 1 a.png https://example.com/a Racer A racing game", "ad 0 b.png https://example.com/b Plain Default texture", "ad 2 c.png  Nolink No link",
+			"ad 1 d.png not-a-link Bad Malformed link" });
 	}
 
 	public void Dispose() { File.Delete(cloud); File.Delete(sent); }
@@ -108,33 +109,40 @@ public class AdSystemTests : ICommunicator, IPoints, IOffers, IDortarexOfferwall
 	}
 
 	[Fact]
-	public void TheOfferwallBuildsItsAdsAndRefusesDefaultTexturesAndEmptyLinks()
+	public void TheOfferwallBuildsItsAdsAndRefusesDefaultTexturesAndEmptyOrMalformedLinks()
 	{
 		Start();
 		var offerwall = new DortarexOfferwall(communicator, this, parameters);
 		Run();
 		offerwall.RefreshAdsList();
 		Run();
-		Assert.Equal("loaded 3", heard[heard.Count - 1]);
-		Assert.Equal(3, offerwall.GetAdCount());
+		Assert.Equal("loaded 4", heard[heard.Count - 1]);
+		Assert.Equal(4, offerwall.GetAdCount());
 		var ad = offerwall.GetAdByIndex(0);
 		Assert.Equal(("Racer", "A racing game", "a.png", ETextureTypes.PNG, "https://example.com/a"),
 			(ad.GetTitle(), ad.GetDescription(), ad.GetPath(), ad.GetTextureType(), ad.GetLink().OriginalString));
 		Assert.Null(offerwall.GetAdByIndex(1));
 		Assert.Null(offerwall.GetAdByIndex(2));
 		Assert.Null(offerwall.GetAdByIndex(3));
+		Assert.Null(offerwall.GetAdByIndex(4));
 		offerwall.Release();
 	}
 
 	[Fact]
-	public void ACallbackStillArrivesAfterACollection()
+	public void CallbacksStillArriveAfterACollection()
 	{
-		Start();
+		Offers offers = null;
+		Start(beforeStart: () => offers = new Offers(communicator, this));
+		var offerwall = new DortarexOfferwall(communicator, this, parameters);
 		GC.Collect();
 		GC.WaitForPendingFinalizers();
 		GC.Collect();
 		Run();
-		Assert.Equal(new[] { "received", "device" }, heard);
+		offerwall.RefreshAdsList();
+		Run();
+		Assert.Equal(new[] { "received", "device", "offer 7 2 3600 Double coins", "next 3 120", "expired", "loaded 4" }, heard);
+		offers.Release();
+		offerwall.Release();
 	}
 
 	[Fact]

@@ -183,8 +183,8 @@ namespace adsystem
       ad.gameDescription = gameDescription;
       ad.texturePath = texturePath;
       ad.textureType = (ETextureTypes)textureType;
-      // A malformed link makes the Uri constructor throw inside this callback.
-      ad.link = new Uri(link);
+      // A malformed link leaves link null, and no ad is built, as for an empty one.
+      Uri.TryCreate(link, UriKind.Absolute, out ad.link);
       // The handle is allocated here and must be freed by the caller, as GetAdByIndex does.
       return ad.link != null ? (IntPtr)GCHandle.Alloc(ad) : IntPtr.Zero;
     }
