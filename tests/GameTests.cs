@@ -161,6 +161,9 @@ public class GameTests : IDisposable
 			+ "c3afc3a0c3acc3a4e294a1c380c3afc3afc2a1c38dc3a4c3a4"), File.ReadAllBytes(path));
 		var loaded = HH_SaveDataContainer.LoadAndDecrypt(path);
 		Assert.Equal((-3, 0.25f, "Ann Lee"), (loaded.IntDataEntries["count"], loaded.FloatDataEntries["volume"], loaded.StringDataEntries["name"]));
+		container.StringDataEntries.Clear();
+		container.SaveAndEncrypt(path);
+		Assert.Equal(0.25f, HH_SaveDataContainer.LoadAndDecrypt(path).FloatDataEntries["volume"]);
 
 		var text = HH_SaveDataContainer.EncryptDecryptString(File.ReadAllText(path));
 		File.WriteAllText(path, HH_SaveDataContainer.EncryptDecryptString((text[0] == '1' ? "2" : "1") + text.Substring(1)));
@@ -233,10 +236,12 @@ public class GameTests : IDisposable
 		Assert.Equal("A profile with this name already exists.", Text("UI/InfoPopUp/Text"));
 
 		Run("key Escape", "call Level HH_GameController ShowOffers True", "call Profiles HH_ProfileController CurrentProfile.congratulationsAShowState 1",
-			"call UI HH_UIController ShowWaitedMessage");
-		Assert.Equal((OfferCongratulationsAPopUp, 2), (UI.CurrentState, Profiles.CurrentProfile.congratulationsAShowState));
+			"call Profiles HH_ProfileController CurrentProfile.congratulationsBShowState 1", "call UI HH_UIController ShowWaitedMessage");
+		Assert.Equal((OfferCongratulationsAPopUp, 2, 1), (UI.CurrentState, Profiles.CurrentProfile.congratulationsAShowState, Profiles.CurrentProfile.congratulationsBShowState));
 		Run("key Escape", "call UI HH_UIController ShowWaitedMessage");
-		Assert.Equal((AccountsPopUp, false), (UI.CurrentState, Shown("UI/OfferCongratulationsAPopUp")));
+		Assert.Equal((OfferCongratulationsBPopUp, 2, false), (UI.CurrentState, Profiles.CurrentProfile.congratulationsBShowState, Shown("UI/OfferCongratulationsAPopUp")));
+		Run("key Escape", "call UI HH_UIController ShowWaitedMessage");
+		Assert.Equal((AccountsPopUp, false, false), (UI.CurrentState, Shown("UI/OfferCongratulationsAPopUp"), Shown("UI/OfferCongratulationsBPopUp")));
 	}
 
 	[Fact]
@@ -325,6 +330,17 @@ public class GameTests : IDisposable
 		Assert.Equal((2, 0), (Profiles.GetUpgradeLevel(3), Profiles.GetUpgradeLevel(3, 2)));
 		Profiles.Save();
 		Eventually(() => Saved("profile0.hh").StringDataEntries.GetValueOrDefault("Data", "").Contains("3:2"));
+		// Saves asked for while an earlier one still writes: the last one's data lands, each round.
+		for (int level = 1; level <= 3; level++)
+		{
+			for (int id = 4; id <= 30; id++)
+			{
+				Profiles.SetUpgradeLevel(id, level, location: 1);
+				Profiles.Save();
+			}
+			Eventually(() => Saved("profile0.hh").StringDataEntries.GetValueOrDefault("Data", "").Contains("30:" + level));
+			Assert.Contains("30:" + level, Saved("profile0.hh").StringDataEntries["Data"]);
+		}
 		Restart();
 		Assert.Equal((2, 0, true), (Profiles.GetUpgradeLevel(3, 1), Profiles.GetUpgradeLevel(3, 2), Profiles.CurrentProfile.easyMode));
 	}

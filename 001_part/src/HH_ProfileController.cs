@@ -510,33 +510,36 @@ public class HH_ProfileController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Writes on a background thread so the game does not stall on serialization and disk access.
+	/// Takes the profiles' data here, where the game changes them, and writes on a background
+	/// thread so the game does not stall on disk access.
 	/// </summary>
 	public void Save()
 	{
+		lock (saving)
+		{
+			for (int i = 0; i < profilesNumber; i++)
+			{
+				HH_SaveController.Instance.SetString(
+					"Data", profiles[i].ToString(), HH_SaveController.ContainerType.Profiles, i
+				);
+			}
+		}
+
 		var saveThread = new Thread(SaveThread);
 		saveThread.Start();
 	}
 
-	private bool saving = false;
+	private readonly object saving = new object();
 
 	/// <summary>
-	/// The saving flag is a plain bool, so two threads can still both pass the check before either
-	/// sets it.
+	/// One save writes at a time; a save asked for meanwhile waits and then writes the latest data.
 	/// </summary>
 	private void SaveThread()
 	{
-		if (saving) return;
-		saving = true;
-		for (int i = 0; i < profilesNumber; i++)
+		lock (saving)
 		{
-			HH_SaveController.Instance.SetString(
-				"Data", profiles[i].ToString(), HH_SaveController.ContainerType.Profiles, i
-			);
+			HH_SaveController.Instance.Save();
 		}
-
-		HH_SaveController.Instance.Save();
-		saving = false;
 	}
 
 	/// <summary>

@@ -18,7 +18,7 @@ public class HH_ProfileCreateButton : MonoBehaviour
 		button.ButtonPressedEvent += onButton;
 	}
 
-	private void Destroy()
+	private void OnDestroy()
 	{
 		if (button)
 		{

@@ -13,7 +13,7 @@ public class HH_ProfileDeleteButton : MonoBehaviour
 		button.ButtonPressedEvent += onButton;
 	}
 
-	private void Destroy()
+	private void OnDestroy()
 	{
 		if (button)
 		{

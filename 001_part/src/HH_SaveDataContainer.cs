@@ -159,8 +159,8 @@ public class HH_SaveDataContainer
 				if (inName && parameterName != string.Empty)
 				{
 					// The last character is not followed by a separator, so it is added to the
-					// value here.
-					if (i == data.Length - 1)
+					// value here, unless it is the section mark that ends a container with no strings.
+					if (i == data.Length - 1 && symbol != '²')
 					{
 						parameterValue += symbol;
 					}

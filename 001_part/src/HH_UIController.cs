@@ -92,8 +92,7 @@ public class HH_UIController : MonoBehaviour
 			{
 				CallWaitingOffer(HH_UIScreenState.OfferCongratulationsAPopUp);
 			}
-
-			if (HH_ProfileController.Instance.CurrentProfile.congratulationsBShowState == 1)
+			else if (HH_ProfileController.Instance.CurrentProfile.congratulationsBShowState == 1)
 			{
 				CallWaitingOffer(HH_UIScreenState.OfferCongratulationsBPopUp);
 			}
@@ -735,6 +734,7 @@ public class HH_UIController : MonoBehaviour
 		// The destination is still in the history while the switch runs, and it is removed only
 		// afterwards.
 		CurrentState = destination; // not destination at the same time!
+		backButton = false; // the setter keeps it when the destination is already the current state
 
 		// This checks the state after the assignment, which stays unchanged if the switch was
 		// dropped during an animation.
