@@ -1,6 +1,6 @@
 /*
  * Stand-in for AdSystem_Standalone, the ad service's own native plugin, which can't be had here.
- * It is no ad service: it exports the functions that the C# binding (002_adsystem) imports and
+ * It is no ad service: it exports the functions that the C# binding (adsystem) imports and
  * does the plain work that lets the binding run.
  * - The ad server is a text file, the cloud, named by ADSYSTEM_CLOUD, one line each:
  *     device ID | testmode | offer ID TYPE TIMELEFT DATA | offernext TYPE TIMEUNTILSTART |

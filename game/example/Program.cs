@@ -1,4 +1,4 @@
-// Starts the game's scripts on the Unity stand-in: dotnet run --project 001_part/example < commands.txt
+// Starts the game's scripts on the Unity stand-in: dotnet run --project game/example < commands.txt
 // One command a line: click PATH, type PATH TEXT, key KEYCODE, call PATH COMPONENT MEMBER [ARGS].
 using System;
 
