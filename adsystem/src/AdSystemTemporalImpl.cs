@@ -117,16 +117,16 @@ namespace adsystem
 			ADSYSTEM_LOG_LEVEL				= (512 << 8),
 		};
 		
-		[DllImport("AdSystem_Standalone")]
+		[DllImport(AdSystem.DLL_FILE_NAME)]
 		private static extern IntPtr Parameters_Parameters();
 		
-		[DllImport("AdSystem_Standalone")]
+		[DllImport(AdSystem.DLL_FILE_NAME)]
 		private static extern void Parameters_Release(IntPtr instance);
 		
-		[DllImport("AdSystem_Standalone")]
+		[DllImport(AdSystem.DLL_FILE_NAME)]
 		private static extern void Parameters_SetInt(IntPtr instance, int key, int value);
 		
-		[DllImport("AdSystem_Standalone")]
+		[DllImport(AdSystem.DLL_FILE_NAME)]
 		private static extern void Parameters_SetString(IntPtr instance, int key, string value);
 		
 		/// <summary>
@@ -175,13 +175,13 @@ namespace adsystem
 
 	public class Points
 	{
-		[DllImport("AdSystem_Standalone")]
+		[DllImport(AdSystem.DLL_FILE_NAME)]
 		private static extern void Points_Callbacks(AdSystemOnPointsReceived c1);
 
-		[DllImport("AdSystem_Standalone")]
+		[DllImport(AdSystem.DLL_FILE_NAME)]
 		private static extern IntPtr Points_Points(IntPtr communicator, IntPtr listener);
 		
-		[DllImport("AdSystem_Standalone")]
+		[DllImport(AdSystem.DLL_FILE_NAME)]
 		private static extern void Points_Release(IntPtr instance);
 
 		private IntPtr nativeRef = IntPtr.Zero;

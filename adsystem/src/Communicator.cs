@@ -166,7 +166,7 @@ namespace adsystem
             if (listener != IntPtr.Zero)
                 (((GCHandle)listener).Target as ICommunicator).OnCommunicatorResponseReceiveFailed();
         }
-        [AOT.MonoPInvokeCallback(typeof(AdSystemOnCommunicatorResponseReceiveFailed))]
+        [AOT.MonoPInvokeCallback(typeof(AdSystemOnCommunicatorDeviceIdLoaded))]
         private static void AdSystemOnCommunicatorDeviceIdLoaded(IntPtr listener)
         {
             if (listener != IntPtr.Zero)
