@@ -274,18 +274,18 @@ public class HH_UIController : MonoBehaviour
 				HH_ProfileController.Instance.Save();
 			}
 		
-			// Despite its name, this flag is true when the target is not a popup. In that case the
-			// other root children are hidden or animated out. The "next_window" sound plays only
-			// when opening a popup.
-			var play_next_window_sound = !IsPopup(value);
-			if (!play_next_window_sound)
+			// True when the target is a full screen, not a popup. In that case the other root
+			// children are hidden or animated out. The "next_window" sound plays only when opening
+			// a popup.
+			var toFullScreen = !IsPopup(value);
+			if (!toFullScreen)
             {
 				HH_AudioController.Play("next_window");
 			}
 
-			// This toggles on each matching window. The loop breaks on the second match, so it
-			// stops once both the target and the closed window have been handled.
-			bool flag = false;
+			// Set once the first of the two windows, the target and the closed one, is handled. The
+			// loop breaks on the second, so it stops once both have been handled.
+			bool oneHandled = false;
 
 			foreach (Transform child in transform)
 			{
@@ -323,8 +323,8 @@ public class HH_UIController : MonoBehaviour
 					{
 						_currentNavigator = child.GetComponent<HH_UINavigator>();	// limit forward btn in loading
 						
-						if (flag) break;
-						flag = !flag;
+						if (oneHandled) break;
+						oneHandled = !oneHandled;
 					}
 				}
                 else
@@ -334,11 +334,11 @@ public class HH_UIController : MonoBehaviour
                     {
 						StartAnimation(child.gameObject, false);
 						
-						if (!play_next_window_sound) 
+						if (!toFullScreen) 
 						{
-							if (flag) 
+							if (oneHandled) 
 								break;
-							flag = !flag;
+							oneHandled = !oneHandled;
 						}
                         else
                         {
@@ -348,7 +348,7 @@ public class HH_UIController : MonoBehaviour
 
                     // Children whose names start with "_" are never hidden when switching to a
                     // full screen.
-                    if (play_next_window_sound && !child.name.StartsWith("_"))
+                    if (toFullScreen && !child.name.StartsWith("_"))
                     {
 						if (child.name == this.CurrentState.ToString())
                         {
@@ -366,7 +366,7 @@ public class HH_UIController : MonoBehaviour
 				}				
 			}				
 
-			// The flag is cleared only after the loop, because the branch above uses it to animate
+			// backButton is cleared only after the loop, because the branch above uses it to animate
 			// out the screen being left.
 			backButton = false;
 			_currentState = value;
@@ -500,14 +500,10 @@ public class HH_UIController : MonoBehaviour
 				}
 
 				// animate scale and disalpha components
-				baseScale = isShowing
-					? window.transform.localScale
-					: window.transform.localScale;
+				baseScale = window.transform.localScale;
 				// The collapsed scale is 85% of the current scale, e.g. 1.0 becomes 0.85. Showing
 				// lerps from 0.85 up to 1.0, and hiding lerps from 1.0 down to 0.85.
-				finalScale = ((isShowing)
-					? window.transform.localScale
-					: window.transform.localScale) * 0.85f;
+				finalScale = window.transform.localScale * 0.85f;
 
 				animatingWindow.baseScale = baseScale;
 				animatingWindow.spritesBaseColor = spritesBaseColor;
@@ -798,12 +794,12 @@ public class HH_UIController : MonoBehaviour
 
 	public void UpdateLoadingScreenData(int target, int starTarget)
 	{
-		Transform targetPtr = LoadingScreen.transform.Find("Visual/LoadingLevel/Goal_text_2");
-		tk2dTextMesh targetMesh = targetPtr.GetComponent<tk2dTextMesh>();
+		Transform targetLabel = LoadingScreen.transform.Find("Visual/LoadingLevel/Goal_text_2");
+		tk2dTextMesh targetMesh = targetLabel.GetComponent<tk2dTextMesh>();
 		targetMesh.text = target.ToString();
 
-		Transform starTargetPtr = LoadingScreen.transform.Find("Visual/LoadingLevel/Star Goal_text_2");
-		tk2dTextMesh starTargetMesh = starTargetPtr.GetComponent<tk2dTextMesh>();
+		Transform starTargetLabel = LoadingScreen.transform.Find("Visual/LoadingLevel/Star Goal_text_2");
+		tk2dTextMesh starTargetMesh = starTargetLabel.GetComponent<tk2dTextMesh>();
 		starTargetMesh.text = starTarget.ToString();
 	}
 	
@@ -945,7 +941,7 @@ public class HH_UIController : MonoBehaviour
             GameObject endStarPrefab = Resources.Load("Particles/EndStar", typeof(GameObject)) as GameObject;
             if (endStarPrefab != null)
             {
-                endStarFX = Instantiate(endStarPrefab, new Vector3(EndStar.transform.position.x, EndStar.transform.position.y, EndStar.transform.position.z), Quaternion.identity) as GameObject;
+                endStarFX = Instantiate(endStarPrefab, EndStar.transform.position, Quaternion.identity) as GameObject;
                 endStarFX.transform.parent = EndStar.transform;
             }
             else
@@ -1158,9 +1154,9 @@ public class HH_UIController : MonoBehaviour
 			if (animatorChilds.Length > 0 && animatorChilds[0].enabled)
 			{
 				// just custom made letsgo animation
-				foreach (var go in animatorChilds)
+				foreach (var animator in animatorChilds)
 				{
-					while (go.GetCurrentAnimatorStateInfo(0).IsName("levelstart_anim"))
+					while (animator.GetCurrentAnimatorStateInfo(0).IsName("levelstart_anim"))
 					{
 						yield return null;
 					}
@@ -1170,9 +1166,9 @@ public class HH_UIController : MonoBehaviour
 			{
 				// just "createbreak" default animation
 				var animationsChilds = letsGoObject.GetComponentsInChildren<HH_Animations>();
-				foreach (var go in animationsChilds)
+				foreach (var animation in animationsChilds)
 				{
-					while (go.isPlaying)
+					while (animation.isPlaying)
 					{
 						yield return null;
 					}
