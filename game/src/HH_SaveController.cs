@@ -38,26 +38,26 @@ public class HH_SaveController : MonoBehaviour
 	{
 		if (pathLoaded) return;
 
-		char StrSeperator = Path.DirectorySeparatorChar;
+		char separator = Path.DirectorySeparatorChar;
 
 		if (path == string.Empty)
 		{
 			path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +
-			       StrSeperator + "Dortarex" + StrSeperator + "HappyClinic" + StrSeperator;
+			       separator + "Dortarex" + separator + "HappyClinic" + separator;
 			if (!Directory.Exists(path))
 				Directory.CreateDirectory(path);
 		}
 		else
 		{
-			if (path.ToCharArray()[path.Length - 1] != StrSeperator)
+			if (path.ToCharArray()[path.Length - 1] != separator)
 			{
-				path += StrSeperator;
+				path += separator;
 			}
 		}
 
 		if (!string.IsNullOrEmpty(HH_Constants.directoryName))
 		{
-			path = path + HH_Constants.directoryName + StrSeperator;
+			path = path + HH_Constants.directoryName + separator;
 		}
 
 		if (!Directory.Exists(path))
@@ -112,8 +112,7 @@ public class HH_SaveController : MonoBehaviour
 	public string GetProfilePath(int profile)
 	{
 		LoadPath();
-		string path_Profile = path + "profile" + profile + ".hh";
-		return path_Profile;
+		return path + "profile" + profile + ".hh";
 	}
 
 	/// <summary>
